@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using SafeMobileLib;
+using DraraLiaLib;
 using Telerik.Reporting;
 using Telerik.Reporting.Drawing;
 

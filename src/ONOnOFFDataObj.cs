@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Telerik.Reporting;
-using SafeMobileLib;
+using DraraLiaLib;
 
 namespace ReportsLibrary
 {
@@ -14,7 +14,7 @@ namespace ReportsLibrary
 		[System.ComponentModel.DataObjectMethodAttribute(System.ComponentModel.DataObjectMethodType.Select)]
 		public List<ONOFFData> GetALL()
 		{
-			return SafeMobileLib.StaticMembers.ONOFFList;
+			return DraraLiaLib.StaticMembers.ONOFFList;
 		}
 	}
 	 /// <summary>
@@ -26,7 +26,7 @@ namespace ReportsLibrary
 		[System.ComponentModel.DataObjectMethodAttribute(System.ComponentModel.DataObjectMethodType.Select)]
 		public List<SpeedData> GetALL()
 		{
-			return SafeMobileLib.StaticMembers.SpeedingList;
+			return DraraLiaLib.StaticMembers.SpeedingList;
 		}
 	}
 	
@@ -39,7 +39,7 @@ namespace ReportsLibrary
 		[System.ComponentModel.DataObjectMethodAttribute(System.ComponentModel.DataObjectMethodType.Select)]
 		public List<LandData> GetALL()
 		{
-			return SafeMobileLib.StaticMembers.LandList;
+			return DraraLiaLib.StaticMembers.LandList;
 		}
 	}
 }
