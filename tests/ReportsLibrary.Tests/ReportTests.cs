@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using DraraLiaLib;
+using ReportsStubs;
 using Xunit;
 
 namespace ReportsLibrary.Tests
@@ -53,6 +54,20 @@ namespace ReportsLibrary.Tests
             StaticMembers.IsHistroyNotStop = true;
 
             Assert.Same(StaticMembers.HistDataReport, new StopDataObj().GetALL());
+        }
+
+        [Fact]
+        public void MapModeWaitsForEachStopsAddress()
+        {
+            Truck();
+            StaticMembers.LATLNGforDinamicReports = false;
+            StaticMembers.MapType = MapTYPE.GIS;
+            Geocoder.Start();
+
+            List<StopData> rows = new StopDataObj().GetALL();
+
+            Assert.Equal(new[] { "near 44.4800 N, 26.1000 E", "near 44.4800 N, 26.1240 E" }, rows.ConvertAll(r => r.Location));
+            Assert.Empty(StaticMembers.IdReportHS);
         }
 
         [Fact]

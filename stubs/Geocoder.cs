@@ -1,0 +1,58 @@
+// Stand-in for the map's reverse-geocoding service and the dispatch program's address lookup
+// thread: no geocoder can be reached or shipped here. The address it writes is made from the
+// coordinates it is given.
+using System;
+using System.Globalization;
+using System.Threading;
+using DraraLiaLib;
+
+namespace ReportsStubs
+{
+    public static class Geocoder
+    {
+        private static Thread worker;
+
+        /// <summary>
+        /// Starts the lookup thread once: it answers each AddrAndID a report queues on
+        /// StaticMembers.AddrGISQueue by writing an address into StaticMembers.IdReportHS.
+        /// </summary>
+        public static void Start()
+        {
+            lock (typeof(Geocoder))
+            {
+                if (worker != null)
+                    return;
+                worker = new Thread(Run) { IsBackground = true };
+                worker.Start();
+            }
+        }
+
+        private static string Address(double lat, double lng)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "near {0:0.0000} {1}, {2:0.0000} {3}", Math.Abs(lat), lat < 0 ? "S" : "N", Math.Abs(lng), lng < 0 ? "W" : "E");
+        }
+
+        private static void Run()
+        {
+            while (true)
+            {
+                AddrAndID lookup;
+                if (!StaticMembers.AddrGISQueue.TryDequeue(out lookup))
+                {
+                    Thread.Sleep(20);
+                    continue;
+                }
+                // The report queues a lookup before it adds its key, and a key it could not add
+                // never comes: wait a while for it, then drop the lookup.
+                string key = lookup.id.ToString();
+                for (int tries = 0; tries < 100 && !StaticMembers.IdReportHS.ContainsKey(key); tries++)
+                    Thread.Sleep(10);
+                lock (StaticMembers.IdReportHS.SyncRoot)
+                {
+                    if (StaticMembers.IdReportHS.ContainsKey(key))
+                        StaticMembers.IdReportHS[key] = Address(lookup.lat, lookup.lng);
+                }
+            }
+        }
+    }
+}
