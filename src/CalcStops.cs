@@ -201,6 +201,8 @@ namespace ReportsLibrary
                         // reference and the next stop candidate.
                         if (set)
                         {
+                            LATAver.Clear();
+                            LNGAver.Clear();
                             stopreflat = new_item.Lat;
                             stopreflng = new_item.Lng;
                             stoptime = new_item.TimeGMT;
@@ -630,10 +632,9 @@ namespace ReportsLibrary
 								startcount = count - 1;
 								entertime = exittime;
 							}
-							// Lat and lon become the larger of the two values, not a mean, so the
-							// reference drifts toward higher coordinates.
-							lat = Math.Min(cur.Lat, lat) + Math.Abs(cur.Lat - lat);
-							lon = Math.Min(cur.Lng, lon) + Math.Abs(cur.Lng - lon);
+							// Lat and lon become the midpoint of the reference and this point.
+							lat = Math.Min(cur.Lat, lat) + Math.Abs(cur.Lat - lat) / 2;
+							lon = Math.Min(cur.Lng, lon) + Math.Abs(cur.Lng - lon) / 2;
 						}
 						else
 						{

@@ -117,20 +117,18 @@ namespace ReportsLibrary
                         foreach (Stops stopData in calc_pos.StopsList)
                         {
                             StaticMembers.AddrGISQueue.Enqueue(new AddrAndID(Convert.ToInt32(stopData.name), stopData.lat, stopData.lng));
-                            // Add throws if a stop name is already a key, so a duplicate name
-                            // lands in the catch and the waiting below is skipped.
-                            StaticMembers.IdReportHS.Add(stopData.name, "no address");
+                            // A stop name that is already a key is set back to "no address".
+                            StaticMembers.IdReportHS[stopData.name] = "no address";
                         }
 
                         bool not_found = true;
                         int nr = 0;
                         
-                        // Every key currently in IdReportHS is copied here, including keys that
-                        // another report added. The loop below waits on all of them, and the
-                        // cleanup at the end removes all of them.
-                        foreach (string key_one in StaticMembers.IdReportHS.Keys)
+                        // Only this report's keys are copied here, so the loop below waits on them
+                        // and the cleanup at the end removes them, leaving other reports' keys.
+                        foreach (Stops stopData in calc_pos.StopsList)
                         {
-                            ae_fa.Add(key_one);
+                            ae_fa.Add(stopData.name);
                         }
                         // Polls until no key still reads "no address". Each pending key sleeps 240
                         // ms per pass, and there are at most 11 passes, so the report can go ahead

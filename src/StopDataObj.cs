@@ -69,17 +69,15 @@ namespace ReportsLibrary
                             foreach (Stops stopDatax in calc_pos.StopsList)
                             {
                                 StaticMembers.AddrGISQueue.Enqueue(new AddrAndID(Convert.ToInt32(stopDatax.name), stopDatax.lat, stopDatax.lng));
-                                // Add throws if a stop name is already a key. The catch then skips
-                                // the wait, and the lookups for stops that follow it are not
-                                // queued.
-                                StaticMembers.IdReportHS.Add(stopDatax.name, "no address");
+                                // A stop name that is already a key is set back to "no address".
+                                StaticMembers.IdReportHS[stopDatax.name] = "no address";
                             }
 
                             bool not_found = true;
                             int nr = 0;
-                            foreach (string k in StaticMembers.IdReportHS.Keys)
+                            foreach (Stops stopDatax in calc_pos.StopsList)
                             {
-                                adr_fa.Add(k);
+                                adr_fa.Add(stopDatax.name);
                             }
 
                             // Polls until every collected key has an address. Each pending key
@@ -199,8 +197,8 @@ namespace ReportsLibrary
                     }
                 }
 
-                // Removes the collected keys so that later reports start with an empty lookup
-                // table.
+                // Removes this report's keys so that the lookup table does not grow from one
+                // report to the next.
                 if ((StaticMembers.MapType == MapTYPE.GIS) || (StaticMembers.MapType == MapTYPE.MapQuest))
                 {
 

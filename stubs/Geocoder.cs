@@ -42,14 +42,14 @@ namespace ReportsStubs
                     Thread.Sleep(20);
                     continue;
                 }
-                // The report queues a lookup before it adds its key, and a key it could not add
-                // never comes: wait a while for it, then drop the lookup.
+                // The report queues a lookup before it sets its key to "no address": wait a while
+                // for that, then drop the lookup.
                 string key = lookup.id.ToString();
-                for (int tries = 0; tries < 100 && !StaticMembers.IdReportHS.ContainsKey(key); tries++)
+                for (int tries = 0; tries < 100 && (string)StaticMembers.IdReportHS[key] != "no address"; tries++)
                     Thread.Sleep(10);
                 lock (StaticMembers.IdReportHS.SyncRoot)
                 {
-                    if (StaticMembers.IdReportHS.ContainsKey(key))
+                    if ((string)StaticMembers.IdReportHS[key] == "no address")
                         StaticMembers.IdReportHS[key] = Address(lookup.lat, lookup.lng);
                 }
             }

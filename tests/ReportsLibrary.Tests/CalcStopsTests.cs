@@ -40,6 +40,15 @@ namespace ReportsLibrary.Tests
         }
 
         [Fact]
+        public void EachStopIsCentredOnItsOwnPoints()
+        {
+            // Fixes 25 to 49 and 57 to 73 lie at the two stops.
+            CalcStops calc = Zones(Truck());
+            for (int i = 25; i < 74; i++)
+                Assert.Equal(i < 50 || i > 56 ? car_state_e.CAR_STOP : car_state_e.CAR_MOVE, TypeAt(calc, i));
+        }
+
+        [Fact]
         public void AGapOfMoreThan4Point1GpsIntervalsStartsANewSegment()
         {
             ArrayList track = Vehicle("Car", T0, 44.0, 26.0, (20, 0.003, 0));

@@ -45,6 +45,13 @@ namespace ReportsLibrary.Tests
             Assert.Single(rows);
             Assert.Equal("LAT:44.48 , LNG:26.1", rows[0].Location);
             Assert.Equal("00:12", rows[0].Duration);
+
+            // GPS jitter of up to 0.00036 degrees does not split the stop.
+            for (int i = 0; i < StaticMembers.PositionList.Count; i++)
+                ((PositionData)StaticMembers.PositionList[i]).Lat += (i % 3 - 1) * 0.00018;
+            rows = new StopDataObj().GetALL();
+            Assert.Single(rows);
+            Assert.Equal("00:12", rows[0].Duration);
         }
 
         [Fact]
@@ -63,11 +70,21 @@ namespace ReportsLibrary.Tests
             StaticMembers.LATLNGforDinamicReports = false;
             StaticMembers.MapType = MapTYPE.GIS;
             Geocoder.Start();
+            // A stop name left over in the shared table, and another report's key.
+            StaticMembers.IdReportHS[(StaticMembers.AddrCnt + 1).ToString()] = "old address";
+            StaticMembers.IdReportHS["-1"] = "another report's";
 
             List<StopData> rows = new StopDataObj().GetALL();
 
             Assert.Equal(new[] { "near 44.4800 N, 26.1000 E", "near 44.4800 N, 26.1240 E" }, rows.ConvertAll(r => r.Location));
-            Assert.Empty(StaticMembers.IdReportHS);
+            Assert.Equal("-1", Assert.Single(StaticMembers.IdReportHS.Keys));
+
+            StaticMembers.IdReportHS[(StaticMembers.AddrCnt + 1).ToString()] = "old address";
+            List<EndOfDayData> trips = new EndOfDayDataObj().GetALL();
+
+            Assert.Equal(new[] { "near 44.4800 N, 26.1000 E", "near 44.4800 N, 26.1240 E", "Total distance:" }, trips.ConvertAll(r => r.StopAddress));
+            Assert.Equal("near 44.4500 N, 26.1000 E", trips[0].StartAddress);
+            Assert.Equal("-1", Assert.Single(StaticMembers.IdReportHS.Keys));
         }
 
         [Fact]
