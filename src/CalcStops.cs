@@ -9,8 +9,8 @@ namespace ReportsLibrary
     public class CalcStops
     {
         /// <summary>
-        /// These are static, so all instances share them; calculate_zone clears them only when a
-        /// new segment begins.
+        /// These are static, so all instances share them; calculate_zone clears them when a new
+        /// segment or a new reference begins.
         /// </summary>
         public static ArrayList LATAver = new ArrayList();
         public static ArrayList LNGAver = new ArrayList();
