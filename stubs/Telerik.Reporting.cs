@@ -1,5 +1,5 @@
 // Stand-in for the Telerik Reporting engine, which is not served by NuGet. CalcStops.cs and
-// ONOnOFFDataObj.cs import these two namespaces and call nothing from them, so they stay empty.
+// ONOFFDataObj.cs import these two namespaces and call nothing from them, so they stay empty.
 namespace Telerik.Reporting
 {
 }
