@@ -21,7 +21,6 @@ namespace ReportsLibrary
         /// </summary>
         public List<ChartData> GetSpeedingChart()
         {
-            ChartData datachart = new ChartData();
             List<ChartData> lstchart = new List<ChartData>();
 
             if (StaticMembers.SpeedingList != null)
@@ -30,37 +29,36 @@ namespace ReportsLibrary
                 {
                     // Speed bands include the lower bound and exclude the upper one. Speeds below
                     // 20 or at 400 and above are not counted.
-                    int[,] array2D = { {20, 50}, {50, 70}, {70, 90}, {90, 400}};
+                    int[,] bands = { {20, 50}, {50, 70}, {70, 90}, {90, 400}};
                     List<string> speed_list_s = new List<string>();
-                    int sco;
+                    int bandCount;
 
                     foreach (SpeedData speed1 in StaticMembers.SpeedingList)
                     {
                         speed_list_s.Add(speed1.Speed);
                     }
 
-                    for (int i = 0; i < array2D.GetLength(0); i++)
+                    for (int i = 0; i < bands.GetLength(0); i++)
                     {
                        
                             // Int32.Parse throws on a Speed value that is not an integer, and
                             // nothing here catches it.
-                            sco = (from r in speed_list_s.Select(Int32.Parse)
-                                                where r >= array2D[i, 0] && r < array2D[i, 1]
+                            bandCount = (from r in speed_list_s.Select(Int32.Parse)
+                                                where r >= bands[i, 0] && r < bands[i, 1]
                                                 select r
                                                 ).Count();
 
                             // Bands with no records are left out of the chart.
-                            if (sco > 0)
+                            if (bandCount > 0)
                             {
-                                datachart = new ChartData(string.Format("Between {0} and {1} {2}", array2D[i, 0], array2D[i, 1], StaticMembers.isInMile ? "mph" : "km/h"), sco);
-                                lstchart.Add(datachart);
+                                lstchart.Add(new ChartData(string.Format("Between {0} and {1} {2}", bands[i, 0], bands[i, 1], StaticMembers.isInMile ? "mph" : "km/h"), bandCount));
                             }
                     }
                 }
                 
                 if (StaticMembers.ReportType == rep_type.SV_IDLE)
                 {
-                    var tmp3 =
+                    var timeGroups =
                     from n in StaticMembers.SpeedingList
                     group n by n.Time into g
                     select new
@@ -71,12 +69,11 @@ namespace ReportsLibrary
 
                     // An idle chart is produced only when there are at least two distinct Time
                     // values. A single group returns an empty list.
-                    if (tmp3.Count() > 1)
+                    if (timeGroups.Count() > 1)
                     {
-                        foreach (var info1 in tmp3)
+                        foreach (var timeGroup in timeGroups)
                         {
-                            datachart = new ChartData(info1.Name.ToString(),info1.Count);
-                            lstchart.Add(datachart);
+                            lstchart.Add(new ChartData(timeGroup.Name.ToString(),timeGroup.Count));
                         }
 
                     }
@@ -95,7 +92,6 @@ namespace ReportsLibrary
         /// </summary>
         public List<ChartData> GetAllAlarmChart()
         {
-            ChartData datachart = new ChartData();
             List<ChartData> lstchart = new List<ChartData>();
 
             if (StaticMembers.HistDataReport != null)
@@ -105,7 +101,7 @@ namespace ReportsLibrary
                 // Each distinct Time value becomes one slice, even when only one exists.
                 if (StaticMembers.ReportType == rep_type.START_STOP_IDLE)
                 {
-                    var tmp3 =
+                    var timeGroups =
                     from n in StaticMembers.HistDataReport
                     group n by n.Time into g
                     select new
@@ -114,39 +110,37 @@ namespace ReportsLibrary
                         Count = g.Count()
                     };
 
-                    foreach (var info1 in tmp3)
+                    foreach (var timeGroup in timeGroups)
                     {
-                        datachart = new ChartData(info1.Name.ToString(),info1.Count);
-                        lstchart.Add(datachart);
+                        lstchart.Add(new ChartData(timeGroup.Name.ToString(),timeGroup.Count));
                     }
                 }
 
 
                 if (StaticMembers.ReportType == rep_type.STOP)
                 {
-                    int[,] array2D = { { 0, 40 }, { 40, 70 }, { 70, 90 }, { 90, 400 } };
-                    List<string> speed_list_s = new List<string>();
-                    int sco;
+                    int[,] bands = { { 0, 40 }, { 40, 70 }, { 70, 90 }, { 90, 400 } };
+                    List<string> duration_list_s = new List<string>();
+                    int bandCount;
                     // The cast assumes every item is a StopData when ReportType is STOP.
-                    foreach (StopData speed1 in StaticMembers.HistDataReport)
+                    foreach (StopData stopRow in StaticMembers.HistDataReport)
                     {
-                        speed_list_s.Add(speed1.Duration);
+                        duration_list_s.Add(stopRow.Duration);
                     }
 
-                    for (int i = 0; i < array2D.GetLength(0); i++)
+                    for (int i = 0; i < bands.GetLength(0); i++)
                     {
                         // Durations are parsed as whole integers, so an "HH:MM" string like the
                         // ones StopDataObj produces makes Int32.Parse throw.
-                        sco = (from r in speed_list_s.Select(Int32.Parse)
-                               where r >= array2D[i, 0] && r < array2D[i, 1]
+                        bandCount = (from r in duration_list_s.Select(Int32.Parse)
+                               where r >= bands[i, 0] && r < bands[i, 1]
                                select r
                                                ).Count();
-                        if (sco > 0)
+                        if (bandCount > 0)
                         {
                             // This uses the same band labels and speed unit as the speeding chart,
                             // even though the values here are durations.
-                            datachart = new ChartData(string.Format("Between {0} and {1} {2}", array2D[i, 0], array2D[i, 1], StaticMembers.isInMile ? "mph" : "km/h"), sco);
-                            lstchart.Add(datachart);
+                            lstchart.Add(new ChartData(string.Format("Between {0} and {1} {2}", bands[i, 0], bands[i, 1], StaticMembers.isInMile ? "mph" : "km/h"), bandCount));
                         }
                     }
                 }

@@ -133,10 +133,6 @@ namespace DraraLiaLib
         public string Name { get; set; }
         public int Count { get; set; }
 
-        public ChartData()
-        {
-        }
-
         public ChartData(string Name, int Count)
         {
             this.Name = Name;
