@@ -104,7 +104,7 @@ namespace ReportsLibrary
             int lastStopTime = 0;
             double total_distance = 0.0;
             string lastStopAddress = "";
-            ArrayList ae_fa = new ArrayList();
+            ArrayList report_keys = new ArrayList();
 
             if (!StaticMembers.LATLNGforDinamicReports)
             {
@@ -128,7 +128,7 @@ namespace ReportsLibrary
                         // and the cleanup at the end removes them, leaving other reports' keys.
                         foreach (Stops stopData in calc_pos.StopsList)
                         {
-                            ae_fa.Add(stopData.name);
+                            report_keys.Add(stopData.name);
                         }
                         // Polls until no key still reads "no address". Each pending key sleeps 240
                         // ms per pass, and there are at most 11 passes, so the report can go ahead
@@ -138,7 +138,7 @@ namespace ReportsLibrary
                             nr = nr + 1;
                             not_found = false;
 
-                            foreach (string key_one in ae_fa)
+                            foreach (string key_one in report_keys)
                             {
                                 if ((string)StaticMembers.IdReportHS[key_one] == "no address")
                                 {
@@ -344,10 +344,10 @@ namespace ReportsLibrary
             // to the next.
             if((StaticMembers.MapType == MapTYPE.GIS) || (StaticMembers.MapType == MapTYPE.MapQuest)){
                 
-                foreach(string key_one in ae_fa){
+                foreach(string key_one in report_keys){
                     StaticMembers.IdReportHS.Remove(key_one);
                 }
-                ae_fa.Clear();
+                report_keys.Clear();
             }
 
             return endOfDayDataL;

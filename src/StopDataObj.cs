@@ -58,7 +58,7 @@ namespace ReportsLibrary
                 }
 
                 List<StopData> stops = new List<StopData>();
-                ArrayList adr_fa = new ArrayList();
+                ArrayList report_keys = new ArrayList();
 
                 if (!StaticMembers.LATLNGforDinamicReports)
                 {
@@ -66,18 +66,18 @@ namespace ReportsLibrary
                     {
                         if ((StaticMembers.MapType == MapTYPE.MapQuest) || (StaticMembers.MapType == MapTYPE.GIS))
                         {
-                            foreach (Stops stopDatax in calc_pos.StopsList)
+                            foreach (Stops stopData in calc_pos.StopsList)
                             {
-                                StaticMembers.AddrGISQueue.Enqueue(new AddrAndID(Convert.ToInt32(stopDatax.name), stopDatax.lat, stopDatax.lng));
+                                StaticMembers.AddrGISQueue.Enqueue(new AddrAndID(Convert.ToInt32(stopData.name), stopData.lat, stopData.lng));
                                 // A stop name that is already a key is set back to "no address".
-                                StaticMembers.IdReportHS[stopDatax.name] = "no address";
+                                StaticMembers.IdReportHS[stopData.name] = "no address";
                             }
 
                             bool not_found = true;
                             int nr = 0;
-                            foreach (Stops stopDatax in calc_pos.StopsList)
+                            foreach (Stops stopData in calc_pos.StopsList)
                             {
-                                adr_fa.Add(stopDatax.name);
+                                report_keys.Add(stopData.name);
                             }
 
                             // Polls until every collected key has an address. Each pending key
@@ -87,7 +87,7 @@ namespace ReportsLibrary
                                 nr = nr + 1;
                                 not_found = false;
 
-                                foreach (string key_temp in adr_fa)
+                                foreach (string key_temp in report_keys)
                                 {
                                     if ((string)StaticMembers.IdReportHS[key_temp] == "no address")
                                     {
@@ -115,7 +115,7 @@ namespace ReportsLibrary
                 long timp_de_stop = 0;
                 long timp_de_start = 0;
                 int tm_de_more = 0;
-                int tm_de_more_rez_sec = 0;
+                int tm_de_more_rez_min = 0;
                 StopData stopdata = null;
                 string two_tm_more = "";
                 // i tracks the foreach position so the next entry can be read by index.
@@ -160,9 +160,9 @@ namespace ReportsLibrary
 
 
                             tm_de_more = (int)(timp_de_stop - timp_de_start);
-                            // This value holds the leftover minutes, not seconds. For example,
-                            // 3725 s gives 2.
-                            tm_de_more_rez_sec = (int)((tm_de_more - tm_de_more / 3600 * 3600) / 60);
+                            // The minutes left over after the whole hours. For example, 3725 s
+                            // gives 2.
+                            tm_de_more_rez_min = (int)((tm_de_more - tm_de_more / 3600 * 3600) / 60);
                             two_tm_more = "";
 
                             // Formats the duration as HH:MM with no seconds. For example, 3725 s
@@ -176,13 +176,13 @@ namespace ReportsLibrary
                                 two_tm_more = two_tm_more + "0" + (tm_de_more / 3600).ToString() + ":";
                             }
 
-                            if (tm_de_more_rez_sec >= 10)
+                            if (tm_de_more_rez_min >= 10)
                             {
-                                two_tm_more += tm_de_more_rez_sec.ToString();
+                                two_tm_more += tm_de_more_rez_min.ToString();
                             }
                             else
                             {
-                                two_tm_more = two_tm_more + "0" + tm_de_more_rez_sec.ToString();
+                                two_tm_more = two_tm_more + "0" + tm_de_more_rez_min.ToString();
                             }
                             stopdata.Duration = two_tm_more;
                         }
@@ -202,11 +202,11 @@ namespace ReportsLibrary
                 if ((StaticMembers.MapType == MapTYPE.GIS) || (StaticMembers.MapType == MapTYPE.MapQuest))
                 {
 
-                    foreach (string key_one in adr_fa)
+                    foreach (string key_one in report_keys)
                     {
                         StaticMembers.IdReportHS.Remove(key_one);
                     }
-                    adr_fa.Clear();
+                    report_keys.Clear();
                 }
                 return stops;
             }
