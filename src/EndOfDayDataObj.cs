@@ -98,8 +98,7 @@ namespace ReportsLibrary
 
             int trip = 0;
             int lastTrip =-1;
-            // This starting value is always overwritten from dist_list before anything reads it.
-            double dist_temp = 0.009999999776482582;
+            double dist_temp = 0.0;
             bool new_trip = false;
             int lastStopTime = 0;
             double total_distance = 0.0;

@@ -20,8 +20,7 @@ namespace ReportsLibrary
         [DataObjectMethod(DataObjectMethodType.Select)]
         public List<FleetData> GetALL()
         {
-            double metri = 0.0010000000474974513;
-            double distanceOnePerson = 0.0010000000474974513;
+            double distanceOneVehicle = 0.0;
 
             List<FleetData> fleetDataL = new List<FleetData>();
 
@@ -54,10 +53,9 @@ namespace ReportsLibrary
 
                     // Totals are reset for each vehicle so that distances don't carry over from
                     // the previous one.
-                    distanceOnePerson = 0.0;
+                    distanceOneVehicle = 0.0;
 
                     bool another_car = true;
-                    metri = 0.0;
                     int stp=0;
                     int strt=0;
                     int lastUnixTimeInSecs=0;
@@ -70,11 +68,9 @@ namespace ReportsLibrary
                             {
                                 // This uses the same pairing rule as the end-of-day report: a stop
                                 // followed by a move is skipped, and the next pair measures from
-                                // that stop's end. metri is 0 here, so the extra add on the next
-                                // line has no effect.
+                                // that stop's end.
                                 if ((current1.type != car_state_e.stop) || (stopData1.type != car_state_e.move))
                                 {
-                                    distanceOnePerson += metri;
                                     if (another_car)
                                     {
                                         stp = current1.stop;
@@ -86,7 +82,7 @@ namespace ReportsLibrary
                                     }
                                     strt = stopData1.start;
                                     lastUnixTimeInSecs = stopData1.stop;
-                                    distanceOnePerson = distanceOnePerson + calc_pos1.calcDistance(stp, strt);
+                                    distanceOneVehicle = distanceOneVehicle + calc_pos1.calcDistance(stp, strt);
                                 }
                                 else
                                 {
@@ -131,11 +127,11 @@ namespace ReportsLibrary
                     fleetdat.Name = fip1.Name;
                     if (StaticMembers.isInMile)
                     {
-                        fleetdat.Distance = (Math.Round(distanceOnePerson * 0.621371192 * 1000)/1000).ToString();
+                        fleetdat.Distance = (Math.Round(distanceOneVehicle * 0.621371192 * 1000)/1000).ToString();
                     }
                     else
                     {
-                        fleetdat.Distance = distanceOnePerson.ToString();
+                        fleetdat.Distance = distanceOneVehicle.ToString();
                     }
 
                     // With fewer than two entries there is no trip, so the count is forced to 0
