@@ -607,14 +607,14 @@ namespace ReportsLibrary
                     last_time_gmt = pos.TimeGMT;
                 }
 				{
-					int curMaxPrecenteg = 0;
+					int curMaxCount = 0;
 					// The most frequent gap bucket wins; if there is only one position, the
 					// default of 30 seconds is kept.
-					foreach(var checkTimeVal in lastTimeVals)
-						if(((Time_And_Type)checkTimeVal).type > curMaxPrecenteg)
+					foreach(Time_And_Type checkTimeVal in lastTimeVals)
+						if(checkTimeVal.type > curMaxCount)
 						{
-							calc_stop_diff_time = ((Time_And_Type)checkTimeVal).timeGMT;
-							curMaxPrecenteg = ((Time_And_Type)checkTimeVal).type;
+							calc_stop_diff_time = checkTimeVal.timeGMT;
+							curMaxCount = checkTimeVal.type;
 						}
 
 					foreach (PositionData cur in Positions)
