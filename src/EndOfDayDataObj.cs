@@ -118,17 +118,14 @@ namespace ReportsLibrary
                             StaticMembers.AddrGISQueue.Enqueue(new AddrAndID(Convert.ToInt32(stopData.name), stopData.lat, stopData.lng));
                             // A stop name that is already a key is set back to "no address".
                             StaticMembers.IdReportHS[stopData.name] = "no address";
+                            // Only this report's keys are kept, so the loop below waits on them and
+                            // the cleanup at the end removes them, leaving other reports' keys.
+                            report_keys.Add(stopData.name);
                         }
 
                         bool not_found = true;
                         int nr = 0;
                         
-                        // Only this report's keys are copied here, so the loop below waits on them
-                        // and the cleanup at the end removes them, leaving other reports' keys.
-                        foreach (Stops stopData in calc_pos.StopsList)
-                        {
-                            report_keys.Add(stopData.name);
-                        }
                         // Polls until no key still reads "no address". Each pending key sleeps 240
                         // ms per pass, and there are at most 11 passes, so the report can go ahead
                         // with some placeholders still in place.

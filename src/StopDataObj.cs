@@ -71,14 +71,11 @@ namespace ReportsLibrary
                                 StaticMembers.AddrGISQueue.Enqueue(new AddrAndID(Convert.ToInt32(stopData.name), stopData.lat, stopData.lng));
                                 // A stop name that is already a key is set back to "no address".
                                 StaticMembers.IdReportHS[stopData.name] = "no address";
+                                report_keys.Add(stopData.name);
                             }
 
                             bool not_found = true;
                             int nr = 0;
-                            foreach (Stops stopData in calc_pos.StopsList)
-                            {
-                                report_keys.Add(stopData.name);
-                            }
 
                             // Polls until every collected key has an address. Each pending key
                             // sleeps 180 ms per pass, with at most 11 passes.
